@@ -50,11 +50,8 @@ namespace IxvoLio.Abp.IdentityServer.SecureDataFormats
 
         public AuthenticationProperties Unprotect(string protectedText)
         {
-            var key = protectedText;
             // A missing or expired key yields null, which the handler treats as invalid state.
-            var value = _cache.Get(key);
-
-            return value?.Data;
+            return _cache.Get(protectedText)?.Data;
         }
 
         /// <summary>
